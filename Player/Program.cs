@@ -68,6 +68,8 @@ public static class Program
             default:
                 throw new ArgumentException(words[0]);
         }
+        // One more frame, so that a scene loaded by the command has started.
+        Engine.Frame();
     }
 
     class Item

@@ -10,6 +10,7 @@ public class KeyInput:MonoBehaviour{
     //十字キーリピートインターバル用周期的フラグ
     private bool repeatFlag=false;
     private bool flickInterval=false;
+    private bool submitFlag=false;
 
     private bool isClick = false;
     private Vector2 lastClick;
@@ -52,6 +53,7 @@ public class KeyInput:MonoBehaviour{
                     button.Up.SendMessage (button.UpMethod);
                 }
             }
+            repeatFlag = true;
 
         } else if (Input.GetKeyDown (KeyCode.RightArrow) || (Input.GetAxis ("Horizontal") >= 0.5 && !repeatFlag)) {
 
@@ -67,6 +69,7 @@ public class KeyInput:MonoBehaviour{
                     button.Right.SendMessage (button.RightMethod);
                 }
             }
+            repeatFlag = true;
 
         } else if (Input.GetKeyDown (KeyCode.DownArrow) || (Input.GetAxis ("Vertical") <= -0.5 && !repeatFlag)) {
 
@@ -82,6 +85,7 @@ public class KeyInput:MonoBehaviour{
                     button.Down.SendMessage (button.DownMethod);
                 }
             }
+            repeatFlag = true;
 
         } else if (Input.GetKeyDown (KeyCode.LeftArrow) || (Input.GetAxis ("Horizontal") <= -0.5 && !repeatFlag)) {
 
@@ -97,13 +101,13 @@ public class KeyInput:MonoBehaviour{
                     button.Left.SendMessage (button.LeftMethod);
                 }
             }
-            // Only the left branch sets repeatFlag, so holding the stick up, right or down keeps
-            // firing on every frame.
+            // Every direction sets repeatFlag, so a held stick moves once until it returns to neutral.
             repeatFlag = true;
 
-        } else if (Input.GetKeyDown (KeyCode.JoystickButton1) || Input.GetAxis ("Submit") >= 0.5) {
+        } else if (Input.GetKeyDown (KeyCode.JoystickButton1) || (Input.GetAxis ("Submit") >= 0.5 && !submitFlag)) {
 
-            // A held Submit axis stays at 0.5 or more and runs this branch again on every frame.
+            // A held Submit axis activates once, until it drops below 0.5.
+            submitFlag = Input.GetAxis ("Submit") >= 0.5;
             if (target.GetComponent<Button> () != null) {
                 Button button = target.GetComponent<Button> ();
                 if (button.OnClicked != null) {
@@ -128,6 +132,9 @@ public class KeyInput:MonoBehaviour{
         // zone between 0.1 and 0.5.
         if (Mathf.Abs (Input.GetAxis ("Horizontal")) < 0.1 && Mathf.Abs (Input.GetAxis ("Vertical")) < 0.1) {
             repeatFlag = false;
+        }
+        if (Input.GetAxis ("Submit") < 0.5) {
+            submitFlag = false;
         }
 
         if (Input.touchCount > 0) {
@@ -236,8 +243,8 @@ public class KeyInput:MonoBehaviour{
     /// </summary>
     public static void SetAutoOrder(Button[] list=null, float xWeight=1f, float yWeight=1f)
     {
-        // The list argument is always replaced by every Button in the scene.
-        list=GameObject.FindObjectsOfType<Button>();
+        // Without a list, every Button in the scene is linked.
+        if (list == null) list=GameObject.FindObjectsOfType<Button>();
 
         foreach (Button self in list) {
             Button nr = null;
@@ -269,9 +276,8 @@ public class KeyInput:MonoBehaviour{
                     }
                 }
 
-                // Buttons with a larger Y fill nb, which becomes Down, so higher Y counts as lower
-                // on screen in this search.
-                if (self.Y < s.Y) {
+                // Buttons with a smaller Y (lower on screen) fill nb, which becomes Down.
+                if (self.Y > s.Y) {
                     if (nb == null) {
                         nb = s;
                     } else {
@@ -281,7 +287,7 @@ public class KeyInput:MonoBehaviour{
                     }
                 }
 
-                if (self.Y > s.Y) {
+                if (self.Y < s.Y) {
                     if (nt == null) {
                         nt = s;
                     } else {

@@ -133,6 +133,7 @@ public class Message : MonoBehaviour
 
         waitArray.Clear ();
         horror = false;
+        wait = 0;
         fontColor = baseColor;
 
         // The code @s becomes a full-width space.
@@ -207,7 +208,7 @@ public class Message : MonoBehaviour
                                 posX += text.GetComponent<Renderer>().bounds.size.x;
                                 list.Add (text.gameObject);
                                 
-                                waitArray.Add (WaitIndex);
+                                waitArray.Add (WaitIndex + wait);
                                 // Glyphs reveal every speed frames; with speed 4 the third glyph
                                 // waits 8 frames.
                                 WaitIndex += speed;
@@ -260,10 +261,7 @@ public class Message : MonoBehaviour
             }
         } else if (body == "wt") {
             int tmp = int.Parse (arg);
-            int LastIndex = waitArray.Count - 1;
-            // %wt adds a pause of 30 frames per unit after the last glyph; it needs at least one
-            // glyph before it.
-            waitArray [LastIndex] += tmp * 30;
+            // %wt adds a pause of 30 frames per unit before the glyphs that follow it.
             wait += tmp*30;
         } else if(body=="sp"){
             if(arg=="e"){

@@ -224,8 +224,8 @@ public class QuizScene : MonoBehaviour {
 				if (!CurrentQuiz.Used) break;
 			}
 			if (debug) {
-				// In debug mode, round n shows data row n, so row 0 is never shown.
-				CurrentQuiz = DebugQuizList [Count];
+				// In debug mode, round n shows data row n counted from the first.
+				CurrentQuiz = DebugQuizList [Count - 1];
 			}
 			CurrentQuiz.Used = true;
 			Body.Mes(CurrentQuiz.Body, false);
