@@ -127,9 +127,9 @@ public static class Scenes
         quiz.LifeLine3 = NewButton(1120, 20, "lifeline3", "LifeLine3", "観客").gameObject;
         quiz.DropoutButton = NewButton(1080, 140, "button_small", "DropoutButton", "やめる").gameObject;
         quiz.NextButton = NewButton(1080, 630, "button_small", "NextButton", "つぎへ").gameObject;
-        quiz.Ken1 = Child(Game.NewSprite(40, 630, "ken1", 1), "Ken1", null);
-        quiz.Ken2 = Child(Game.NewSprite(180, 630, "ken2", 1), "Ken2", null);
-        quiz.Ken3 = Child(Game.NewSprite(320, 630, "ken3", 1), "Ken3", null);
+        quiz.Ken1 = Child(Game.NewSprite(40, 610, "ken1", 1), "Ken1", null);
+        quiz.Ken2 = Child(Game.NewSprite(260, 610, "ken2", 1), "Ken2", null);
+        quiz.Ken3 = Child(Game.NewSprite(480, 610, "ken3", 1), "Ken3", null);
         quiz.Novel = Game.NewSprite(240, 220, "novel", 20).gameObject;
         quiz.Novel.name = "Novel";
         Child(Game.NewText(260, 240, 21, "", 32, new Rect(260, 240, 760, 120), Color.white, Game.TextAlign.Left).transform, "Text", quiz.Novel);

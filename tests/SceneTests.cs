@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SceneTests
+{
+    [Fact]
+    public void PlayerStartsOnTheTitleWithItsThreeButtons()
+    {
+        Engine.Reset();
+        Debug.Output = TextWriter.Null;
+        TextWriter stdout = Console.Out;
+        var screen = new StringWriter();
+        Console.SetIn(new StringReader("click 640 460\n"));
+        Console.SetOut(screen);
+        try { Program.Main(new string[0]); }
+        finally { Console.SetOut(stdout); }
+        Assert.StartsWith("scenes: TitleScene", screen.ToString());
+        foreach (string label in new[] { "クイズ", "ノベル", "おまけ" }) Assert.Contains("\"" + label + "\" at", screen.ToString());
+        Assert.Contains("scenes: NovelScene", screen.ToString());
+    }
+
+    [Fact]
+    public void TitleButtonsOpenQuizNovelAndExtras()
+    {
+        foreach (var (button, scene) in new[] { ("button1", "QuizScene"), ("button3", "ExtraScene"), ("button2", "NovelScene") })
+        {
+            World.Load("TitleScene");
+            World.Click(button);
+            Assert.Equal(scene, World.Scene);
+        }
+        Engine.Run(0.1f);
+        Assert.NotNull(GameObject.Find("無"));
+    }
+
+    [Fact]
+    public void RightAnswerShowsSeikaiPlaysKiraAndNextDrawsTheNextRound()
+    {
+        World.Load("QuizScene");
+        QuizScene quiz = World.Quiz;
+        Assert.Equal("TRIAL 1/15", World.Text("Trial"));
+        Assert.Equal(1, quiz.CurrentQuiz.Difficulty);
+        Assert.Equal(quiz.CurrentQuiz.D, World.Text("AnswerD"));
+        TextMesh[] glyphs = quiz.Body.GetComponentsInChildren<TextMesh>();
+        Assert.Contains(glyphs, g => !g.gameObject.activeInHierarchy);
+        Engine.Run(3);
+        Assert.All(glyphs, g => Assert.True(g.gameObject.activeInHierarchy));
+        World.Answer(true);
+        Assert.Equal("正解！", World.Text("Novel/Text"));
+        Assert.Equal(new[] { "kira" }, Engine.Sounds);
+        Assert.True(quiz.NextButton.activeSelf);
+        World.Click("NextButton");
+        Assert.Equal("TRIAL 2/15", World.Text("Trial"));
+        Assert.False(quiz.NextButton.activeSelf);
+    }
+
+    [Fact]
+    public void RoundsDrawTheirDifficulty()
+    {
+        World.Load("QuizScene");
+        foreach (var (round, difficulty) in new[] { (7, 1), (8, 2), (12, 2), (13, 3), (15, 3) })
+        {
+            World.Round(round);
+            Assert.Equal("TRIAL " + round + "/15", World.Text("Trial"));
+            Assert.Equal(difficulty, World.Quiz.CurrentQuiz.Difficulty);
+        }
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void WrongAnswerLocksTheButtonsAndNextEndsTheGame()
+    {
+        World.Load("QuizScene");
+        World.Answer(false);
+        Assert.Equal("残念！", World.Text("Novel/Text"));
+        Assert.Equal(new[] { "tin" }, Engine.Sounds);
+        World.Answer(true);
+        Assert.Equal("残念！", World.Text("Novel/Text"));
+        Assert.Single(Engine.Sounds);
+        World.Click("NextButton");
+        Assert.Equal("GameoverScene", World.Scene);
+    }
+
+    [Fact]
+    public void FinalAnswerDialogJudgesOnYesAndLeavesTheRoundOpenOnNo()
+    {
+        World.Load("QuizScene");
+        World.Click(World.Waku(World.Quiz.CurrentQuiz.AnswerId));
+        Assert.Equal("ファイナルアナゴ？", World.Dialog.MessageSprite.text);
+        Assert.Equal("ﾝﾝ断るぅ", World.Dialog.NoText.text);
+        World.Click(World.Dialog.NoButton.gameObject);
+        Assert.Null(World.Dialog);
+        Assert.False(World.Quiz.Novel.activeSelf);
+        World.Answer(true);
+        Assert.Equal("正解！", World.Text("Novel/Text"));
+    }
+
+    [Fact]
+    public void FinalAnswerIsAskedFromRoundThirteenAndForDifficultyThree()
+    {
+        World.Load("QuizScene");
+        World.Round(13);
+        World.Quiz.CurrentQuiz.Difficulty = 1;
+        World.Click(World.Waku(0));
+        Assert.NotNull(World.Dialog);
+        World.Load("QuizScene");
+        World.Round(2);
+        World.Quiz.CurrentQuiz.Difficulty = 3;
+        World.Click(World.Waku(0));
+        Assert.NotNull(World.Dialog);
+    }
+
+    [Fact]
+    public void FiftyFiftyHidesTwoWrongAnswersOnce()
+    {
+        World.Load("QuizScene");
+        QuizScene quiz = World.Quiz;
+        World.Click("LifeLine1");
+        Assert.Equal("50:50を使います！", World.Text("Novel/Text"));
+        Assert.Equal("lifeline1_used", World.Image(quiz.LifeLine1));
+        Engine.Run(10);
+        GameObject[] answers = { quiz.AnswerA, quiz.AnswerB, quiz.AnswerC, quiz.AnswerD };
+        Assert.Equal(2, answers.Count(a => !a.activeSelf));
+        Assert.True(answers[quiz.CurrentQuiz.AnswerId].activeSelf);
+        Assert.False(quiz.buttonLock);
+        World.Click("LifeLine1");
+        Assert.False(quiz.Novel.activeSelf);
+    }
+
+    static List<string> TelephonePages(QuizScene quiz)
+    {
+        var pages = new List<string>();
+        World.Click("LifeLine2");
+        for (int i = 0; i < 1000 && quiz.buttonLock; i++, Engine.Frame())
+            if (quiz.Novel.activeSelf && (pages.Count == 0 || pages.Last() != World.Text("Novel/Text"))) pages.Add(World.Text("Novel/Text"));
+        return pages;
+    }
+
+    static string[] Teltext(string answer)
+    {
+        return File.ReadAllText(Path.Combine(Engine.ResourcesDir, "teltext.txt")).Split("@@").Select(e => e.Replace("***", answer)).ToArray();
+    }
+
+    [Fact]
+    public void TelephoneShowsOneFriendsPagesOnce()
+    {
+        World.Load("QuizScene");
+        QuizScene quiz = World.Quiz;
+        string said = string.Join("[r]\r\n", TelephonePages(quiz));
+        Assert.Contains(Teltext(quiz.CurrentQuiz.Answer), e => e.EndsWith("\r\n" + said + "[r]\r\n") && (e.StartsWith("ABCD") || e.StartsWith("X") || e.StartsWith("ACD") && quiz.CurrentQuiz.Answer != "B"));
+        Assert.Equal("lifeline2_used", World.Image(quiz.LifeLine2));
+        Assert.Empty(TelephonePages(quiz));
+    }
+
+    [Fact]
+    public void TelephoneFriendWhoIsWrongNamesNoAnswerWhenItIsB()
+    {
+        World.Load("QuizScene");
+        QuizScene quiz = World.Quiz;
+        quiz.CurrentQuiz.Difficulty = 0;
+        quiz.CurrentQuiz.Answer = "B";
+        string said = string.Join("[r]\r\n", TelephonePages(quiz));
+        Assert.Contains(Teltext("B"), e => e.StartsWith("X") && e.EndsWith("\r\n" + said + "[r]\r\n"));
+    }
+
+    [Fact]
+    public void AudienceShowsTheVotesForThreeSecondsOnce()
+    {
+        World.Load("QuizScene");
+        QuizScene quiz = World.Quiz;
+        World.Click("LifeLine3");
+        Assert.Equal("オーディエンスを使います！", World.Text("Novel/Text"));
+        Engine.Run(6.1f);
+        GameObject votes = Engine.Objects.Single(g => g.name.StartsWith("aud_"));
+        Assert.Matches("^aud_" + quiz.CurrentQuiz.Answer.ToLower() + "_[123]$", votes.name);
+        Engine.Run(3);
+        Assert.False(votes);
+        Engine.Run(1.1f);
+        Assert.False(quiz.buttonLock);
+        Assert.Equal("lifeline3_used", World.Image(quiz.LifeLine3));
+        World.Click("LifeLine3");
+        Assert.False(quiz.Novel.activeSelf);
+    }
+
+    [Fact]
+    public void RoundsEightAndThirteenAwardTheTickets()
+    {
+        World.Load("QuizScene");
+        World.Round(8);
+        Assert.False(World.Quiz.Ken1.activeSelf);
+        Assert.Equal("シルバー無茶振り券ゲット！", GameObject.Find("Toast").transform.FindChild("text").GetComponent<TextMesh>().text);
+        Engine.Run(3);
+        Assert.Null(GameObject.Find("Toast"));
+        World.Round(13);
+        Assert.False(World.Quiz.Ken2.activeSelf);
+        Assert.True(World.Quiz.Ken3.activeSelf);
+        Assert.Equal("ゴールド無茶振り券ゲット！", GameObject.Find("Toast").transform.FindChild("text").GetComponent<TextMesh>().text);
+    }
+
+    [Fact]
+    public void DropoutReturnsToTheTitleBeforeRoundEightAndEarnsTheTicketAfter()
+    {
+        foreach (var (count, scene, ticket) in new[] { (7, "TitleScene", 1), (8, "MutyaScene", 1), (13, "MutyaScene", 2) })
+        {
+            World.Load("QuizScene");
+            World.Quiz.Count = count;
+            World.Click("DropoutButton");
+            Assert.Equal("ドロップアウトしますか？", World.Dialog.MessageSprite.text);
+            World.Click(World.Dialog.NoButton.gameObject);
+            Assert.Equal("QuizScene", World.Scene);
+            World.Click("DropoutButton");
+            World.Click(World.Dialog.YesButton.gameObject);
+            Assert.Equal(scene, World.Scene);
+            Assert.Equal(ticket, MutyaScene.Number);
+        }
+    }
+
+    [Fact]
+    public void ClearingRoundFifteenOpensMutyaSceneWithTicketThree()
+    {
+        World.Load("QuizScene");
+        World.Round(16);
+        Assert.Equal("MutyaScene", World.Scene);
+        Assert.Equal(3, MutyaScene.Number);
+    }
+
+    static string[] Unlocked()
+    {
+        return new[] { "SIL1", "SIL2", "SIL3", "SIL4", "GOLD1", "GOLD2", "KAMI1", "KAMI2" }.Where(k => PlayerPrefs.GetInt(k, 0) == 1).ToArray();
+    }
+
+    [Fact]
+    public void MutyaSceneFadesTheTicketInAndOpensAnUnlockedStory()
+    {
+        World.Load("MutyaScene");
+        GameObject ticket = GameObject.Find("ken1");
+        Engine.Frame();
+        Assert.Equal(0f, ticket.GetAlpha());
+        Engine.Run(1.1f);
+        Assert.Equal(1f, ticket.GetAlpha());
+        Engine.Run(2f);
+        Assert.Equal("NovelScene", World.Scene);
+        string key = Assert.Single(Unlocked());
+        Assert.StartsWith("SIL", key);
+        Engine.Run(2f);
+        Assert.NotNull(GameObject.Find(key.Substring(3)));
+    }
+
+    [Fact]
+    public void MutyaSceneChoosesTheStoryForItsTicket()
+    {
+        foreach (var (number, unlocked, expected) in new[] { (2, "", "GOLD"), (3, "", "KAMI"), (3, "KAMI1", "KAMI2"), (3, "KAMI2", "KAMI1"), (9, "", "") })
+        {
+            World.Load("MutyaScene", () =>
+            {
+                MutyaScene.Number = number;
+                foreach (string key in unlocked.Split(' ', StringSplitOptions.RemoveEmptyEntries)) PlayerPrefs.SetInt(key, 1);
+            });
+            Engine.Run(3.1f);
+            string[] added = Unlocked().Except(unlocked.Split(' ')).ToArray();
+            if (expected == "") Assert.Empty(added);
+            else Assert.StartsWith(expected, Assert.Single(added));
+            Assert.Equal("NovelScene", World.Scene);
+        }
+    }
+
+    static void ClickAnywhere() { World.Click(new Vector3(10, 10), new Vector3(10, 10)); }
+
+    [Fact]
+    public void NovelSceneRevealsPagesShowsImagesAndEndsAtTheTitle()
+    {
+        World.Load("NovelScene");
+        Func<bool> shown = () => UnityEngine.Object.FindObjectsOfType<Message>()[0].GetComponentsInChildren<TextMesh>().All(g => g.gameObject.activeInHierarchy);
+        Assert.False(shown());
+        ClickAnywhere();
+        Engine.Frame();
+        Assert.True(shown());
+        Assert.NotNull(GameObject.Find("無"));
+        ClickAnywhere();
+        Assert.NotNull(GameObject.Find("chara"));
+        Assert.Null(GameObject.Find("無"));
+        for (int page = 3; page <= 4; page++) { Engine.Run(3); ClickAnywhere(); }
+        Assert.Null(GameObject.Find("chara"));
+        Engine.Run(3);
+        ClickAnywhere();
+        Assert.Equal("TitleScene", World.Scene);
+    }
+
+    [Fact]
+    public void NovelCommandsShowSpritesAndSkipUnknownOnes()
+    {
+        File.WriteAllText(Path.Combine(Engine.ResourcesDir, "test_story.txt"), "あ[jump 0 0 waku 3][next 0 100 box 4][Image 0 0 ken1][what]い[r]\n[End]");
+        World.Load("NovelScene", () => NovelScene.LoadText = "test_story");
+        Assert.Equal(-3f, GameObject.Find("waku").Z());
+        Assert.Equal(-4f, GameObject.Find("box").Z());
+        Assert.Equal(-5f, GameObject.Find("ken1").Z());
+        Engine.Run(1);
+        Assert.NotNull(GameObject.Find("い"));
+        ClickAnywhere();
+        Assert.Equal("TitleScene", World.Scene);
+    }
+
+    [Fact]
+    public void EveryStoryPagesThroughToTheTitle()
+    {
+        foreach (string story in new[] { "novel_tutorial", "novel_sil1", "novel_sil2", "novel_sil3", "novel_sil4", "novel_gold1", "novel_gold2", "novel_kami1", "novel_kami2" })
+        {
+            World.Load("NovelScene", () => NovelScene.LoadText = story);
+            for (int i = 0; i < 20 && World.Scene == "NovelScene"; i++) { Engine.Run(3); ClickAnywhere(); }
+            Assert.Equal("TitleScene", World.Scene);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ExtrasReplayUnlockedStoriesAndMaskLockedOnes()
+    {
+        World.Load("ExtraScene", () => PlayerPrefs.SetInt("SIL2", 1));
+        Assert.Equal("？？？？？？", World.Text("Sil_1"));
+        Assert.Equal("シルバー2 朝ごはん", World.Text("Sil_2"));
+        World.Click("Sil_1");
+        Assert.Equal("ExtraScene", World.Scene);
+        World.Click("Sil_2");
+        Assert.Equal("NovelScene", World.Scene);
+        Engine.Run(2f);
+        Assert.NotNull(GameObject.Find("2"));
+        World.Load("ExtraScene");
+        World.Click("Modoru");
+        Assert.Equal("TitleScene", World.Scene);
+    }
+
+    [Fact]
+    public void UnlocksPersistInThePreferencesFile()
+    {
+        string file = Path.GetTempFileName();
+        World.Load("MutyaScene", () => { PlayerPrefs.Open(file); MutyaScene.Number = 2; });
+        Engine.Run(3.1f);
+        World.Load("ExtraScene", () => PlayerPrefs.Open(file));
+        Assert.Single(new[] { "Gold_1", "Gold_2" }, b => World.Text(b) != "？？？？？？");
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void GameoverReturnsToTheTitleAfterThreeSeconds()
+    {
+        World.Load("GameoverScene");
+        Engine.Run(2.9f);
+        Assert.Equal("GameoverScene", World.Scene);
+        Engine.Run(0.1f);
+        Assert.Equal("TitleScene", World.Scene);
+    }
+
+    [Fact]
+    public void DebugModeShowsTheDataRowsInOrder()
+    {
+        World.Load("QuizScene", built: () => World.Quiz.debug = true);
+        Assert.Same(World.Quiz.DebugQuizList[0], World.Quiz.CurrentQuiz);
+        Assert.Equal("日本の首都はどこ？", World.Quiz.CurrentQuiz.Body);
+        World.Round(2);
+        Assert.Same(World.Quiz.DebugQuizList[1], World.Quiz.CurrentQuiz);
+    }
+}
