@@ -6,7 +6,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum KeyCode { UpArrow, DownArrow, RightArrow, LeftArrow, JoystickButton1 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     public struct Touch
     {

@@ -53,7 +53,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     public class TextMesh : Component
     {
@@ -63,7 +63,8 @@ namespace UnityEngine
         public int fontSize = 13;
         public float characterSize = 1f;
 
-        // A line is fontSize x characterSize / 10 units high, a full-width character as wide, a half-width one half.
+        // A line is fontSize x characterSize / 10 units high, a full-width character as wide, a half-width one half;
+        // the box lies right of and below the position (UpperLeft).
         internal Bounds Measure()
         {
             float line = fontSize * characterSize / 10f;
@@ -71,9 +72,7 @@ namespace UnityEngine
             float w = lines.Max(l => l.Sum(ch => ch < 0x100 || (ch >= 0xFF61 && ch <= 0xFF9F) ? line / 2 : line));
             Vector3 s = transform.lossyScale;
             var size = new Vector3(w * s.x, lines.Length * line * s.y, 0);
-            Vector3 p = transform.position;
-            if (anchor == TextAnchor.UpperLeft) p += new Vector3(size.x / 2, -size.y / 2, 0);
-            return new Bounds(p, size);
+            return new Bounds(transform.position + new Vector3(size.x / 2, -size.y / 2, 0), size);
         }
     }
 
@@ -84,7 +83,6 @@ namespace UnityEngine
         readonly Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         // There is no graphics device to upload the pixels to.
         public void Apply() { }
     }
