@@ -47,9 +47,10 @@ public class KeyInput:MonoBehaviour{
 
                     target = button.Up;
 
-                } else if (button.UpMethod != null) {
+                } else if (button.Up != null && button.UpMethod != null) {
                     // The message is sent to the Up object itself, so a neighbour with no Button
-                    // is called by name instead of becoming the new target.
+                    // is called by name instead of becoming the new target; with no neighbour,
+                    // nothing is sent.
                     button.Up.SendMessage (button.UpMethod);
                 }
             }
@@ -65,7 +66,7 @@ public class KeyInput:MonoBehaviour{
 
                     target = button.Right;
 
-                } else if (button.RightMethod != null) {
+                } else if (button.Right != null && button.RightMethod != null) {
                     button.Right.SendMessage (button.RightMethod);
                 }
             }
@@ -81,7 +82,7 @@ public class KeyInput:MonoBehaviour{
                    
                     target = button.Down;
 
-                } else if (button.DownMethod != null) {
+                } else if (button.Down != null && button.DownMethod != null) {
                     button.Down.SendMessage (button.DownMethod);
                 }
             }
@@ -97,7 +98,7 @@ public class KeyInput:MonoBehaviour{
                    
                     target = button.Left;
 
-                } else if (button.LeftMethod != null) {
+                } else if (button.Left != null && button.LeftMethod != null) {
                     button.Left.SendMessage (button.LeftMethod);
                 }
             }

@@ -140,16 +140,21 @@ public class Message : MonoBehaviour
         message = message.Replace ("@s", "　");
         
         int charCount = 0;
+        int commandEnd = 0;
         // Inserts @n once more than BreakText characters have been counted, and an existing @n
-        // resets the count.
+        // resets the count. The break waits until past commandEnd, so it never falls inside a
+        // four-character command or a reading from %rbs to %rbe.
         for (int i = 0; i < message.Length-1; i++) {
             
-            if (charCount > BreakText) {
+            if (charCount > BreakText && i >= commandEnd) {
                 charCount = 0;
                 message = message.Insert (i, "@n");
             }
             if (message [i] == '@' && message [i + 1] == 'n') {
                 charCount=0;
+            }
+            if (message [i] == '%') {
+                commandEnd = string.CompareOrdinal (message, i, "%rbs", 0, 4) == 0 ? message.IndexOf ("%rbe", i, System.StringComparison.Ordinal) + 4 : i + 4;
             }
             charCount++;
         }

@@ -174,6 +174,8 @@ public class QuizScene : MonoBehaviour {
 		}
 		Novel.SetActive (true);
 		GameObject text = GameObject.Find ("Novel/Text");
+		// Any judged answer locks the buttons until Next draws the next round.
+		buttonLock = true;
 		if (CurrentQuiz.AnswerId == i) {
 			text.GetComponent<TextMesh>().text = "正解！";
 			GetComponent<AudioSource>().clip = kira;
@@ -182,8 +184,7 @@ public class QuizScene : MonoBehaviour {
 			text.GetComponent<TextMesh>().text = "残念！";
 			GetComponent<AudioSource>().clip = tin;
 			GetComponent<AudioSource>().Play();
-			// A wrong answer locks the buttons, and the next Next call loads the game-over scene.
-			buttonLock = true;
+			// A wrong answer makes the next Next call load the game-over scene.
 			gameover = true;
 		}
 		NextButton.SetActive (true);
@@ -201,6 +202,7 @@ public class QuizScene : MonoBehaviour {
 			Mutyaburi ();
 		} else {
 			Trial.GetComponent<TextMesh>().text = "TRIAL "+Count+"/15";
+			buttonLock = false;
 			Novel.SetActive (false);
 			NextButton.SetActive (false);
 			AnswerA.SetActive(true);

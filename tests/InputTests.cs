@@ -87,8 +87,11 @@ public class InputTests
         button.Right = probe.gameObject;
         button.RightMethod = "Ping";
         World.Key(KeyCode.RightArrow);
+        button.UpMethod = "Ping";
+        World.Key(KeyCode.UpArrow);
         Assert.Equal(2, probe.Pings);
         Assert.Equal("button1", World.Keys.target.name);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -31,6 +31,10 @@ public class LibraryTests
         m.Mes("あいうえおか");
         Engine.Frame();
         Assert.True(Glyph(m, "お").transform.position.y < Glyph(m, "あ").transform.position.y);
+        Assert.Equal("あいうえ漢字", m.Mes("あいう%co1え%rbs漢字(かんじ)%rbe"));
+        Engine.Frame();
+        Assert.Equal((Color.red, Glyph(m, "え").transform.position.y), (Glyph(m, "え").color, Glyph(m, "字").transform.position.y));
+        Assert.True(Glyph(m, "え").transform.position.y < Glyph(m, "あ").transform.position.y);
     }
 
     [Fact]

@@ -49,6 +49,7 @@ public class SceneTests
         Engine.Run(3);
         Assert.All(glyphs, g => Assert.True(g.gameObject.activeInHierarchy));
         World.Answer(true);
+        World.Answer(false);
         Assert.Equal("正解！", World.Text("Novel/Text"));
         Assert.Equal(new[] { "kira" }, Engine.Sounds);
         Assert.True(quiz.NextButton.activeSelf);
