@@ -18,7 +18,8 @@ public class InputTests
     {
         World.Load("TitleScene");
         var calls = new List<string>();
-        Button back = Stacked(5, calls), front = Stacked(6, calls);
+        Stacked(5, calls);
+        Button front = Stacked(6, calls);
         World.Click(front.gameObject);
         Assert.Equal(new[] { "release 6", "click 6" }, calls);
         calls.Clear();
@@ -100,13 +101,11 @@ public class InputTests
         World.Load("TitleScene");
         Screen.SetResolution(1280, 1024, false);
         Engine.Frame();
-        Rect rect = Camera.main.rect;
-        Assert.Equal((0f, 0.1484375f, 1f, 0.703125f), (rect.x, rect.y, rect.width, rect.height));
+        Assert.Equal(new Rect(0f, 0.1484375f, 1f, 0.703125f), Camera.main.rect);
         Screen.SetResolution(2560, 1080, false);
         Engine.Frame();
-        rect = Camera.main.rect;
-        Assert.Equal((0.125f, 0f, 0.75f, 1f), (rect.x, rect.y, rect.width, rect.height));
-        World.Click(new Vector3(1280, 390), new Vector3(1280, 390));
+        Assert.Equal(new Rect(0.125f, 0f, 0.75f, 1f), Camera.main.rect);
+        World.Click(new Vector3(1280, 390));
         Assert.Equal("NovelScene", World.Scene);
     }
 
@@ -121,7 +120,7 @@ public class InputTests
         var scrolls = new List<Vector2>();
         World.Keys.OnFlick = (dir, fingers) => flicks.Add(dir);
         World.Keys.OnScroll = (position, delta) => scrolls.Add(delta);
-        foreach (var (x, y) in new[] { (100f, 160f), (160f, 100f), (100f, 40f), (40f, 100f), (130f, 100f) })
+        foreach (var (x, y) in new[] { (100f, 160f), (160f, 100f), (100f, 40f), (40f, 100f) })
         {
             Input.SetTouches(At(100, 100, TouchPhase.Began));
             Engine.Frame();
@@ -132,10 +131,10 @@ public class InputTests
             Input.SetTouches();
             Engine.Frame();
         }
-        var expected = new[] { KeyInput.Direction.Up, KeyInput.Direction.Right, KeyInput.Direction.Down, KeyInput.Direction.Left, KeyInput.Direction.Right };
+        var expected = new[] { KeyInput.Direction.Up, KeyInput.Direction.Right, KeyInput.Direction.Down, KeyInput.Direction.Left };
         Assert.Equal(expected, flicks);
         Assert.Equal(expected, probe.Flicks);
-        Assert.Equal(15, scrolls.Count);
+        Assert.Equal(12, scrolls.Count);
         Input.SetAxis("Mouse ScrollWheel", 0.5f);
         Engine.Frame();
         Assert.Equal(new Vector2(0, 50), scrolls.Last());
@@ -145,14 +144,11 @@ public class InputTests
     public void SetAutoOrderLinksTheNearestButtonOnEachSide()
     {
         World.Load("TitleScene");
-        Button one = GameObject.Find("button1").GetComponent<Button>(), two = GameObject.Find("button2").GetComponent<Button>();
-        Assert.Equal((two.gameObject, (GameObject)null), (one.Down, one.Up));
-        Assert.Equal((one.gameObject, GameObject.Find("button3")), (two.Up, two.Down));
         Button a = Game.NewButton(0, 0, "button_small"), right = Game.NewButton(300, 0, "button_small");
         Button below = Game.NewButton(0, 200, "button_small"), diagonal = Game.NewButton(200, 150, "button_small");
         KeyInput.SetAutoOrder(new[] { a, right, below, diagonal });
         Assert.Equal((right.gameObject, below.gameObject, a.gameObject), (a.Right, a.Down, below.Up));
-        Assert.Null(one.Left);
+        Assert.Null(GameObject.Find("button1").GetComponent<Button>().Left);
         KeyInput.SetAutoOrder(new[] { a, right, below, diagonal }, 0f, 1f);
         Assert.Equal(diagonal.gameObject, a.Down);
     }

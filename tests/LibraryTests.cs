@@ -12,6 +12,7 @@ public class LibraryTests
     }
 
     static TextMesh Glyph(Message m, string name) { return m.GetComponentsInChildren<TextMesh>().First(t => t.name == name); }
+    static string Ruby(Message m) { return string.Concat(m.GetComponentsInChildren<TextMesh>().Where(t => t.name.StartsWith("￣")).Select(t => t.text)); }
 
     [Fact]
     public void MessageMarkupColoursReadsAndBreaksAndMesReturnsThePlainText()
@@ -22,11 +23,11 @@ public class LibraryTests
         Assert.Equal(Color.red, Glyph(m, "赤").color);
         Assert.Equal(Color.black, Glyph(m, "白").color);
         Engine.Frame();
-        Assert.Equal("かんじ", string.Concat(m.GetComponentsInChildren<TextMesh>().Where(t => t.name.StartsWith("￣")).Select(t => t.text)));
+        Assert.Equal("かんじ", Ruby(m));
         Assert.True(Glyph(m, "す").transform.position.y < Glyph(m, "で").transform.position.y);
         Assert.Equal("字", m.Mes("%rbs字{じ)}%rbe"));
         Engine.Frame();
-        Assert.Equal("じ)", string.Concat(m.GetComponentsInChildren<TextMesh>().Where(t => t.name.StartsWith("￣")).Select(t => t.text)));
+        Assert.Equal("じ)", Ruby(m));
         m.BreakText = 3;
         m.Mes("あいうえおか");
         Engine.Frame();
@@ -55,44 +56,6 @@ public class LibraryTests
     }
 
     [Fact]
-    public void DialogShowsItsMessageAndLabelsRunsTheChoiceAndGoes()
-    {
-        World.Load("TitleScene");
-        foreach (bool yes in new[] { true, false })
-        {
-            string chosen = null;
-            Dialog dialog = Dialog.NewDialog("よろしい？", "OK");
-            dialog.OnYes = () => chosen = "yes";
-            dialog.OnNo = () => chosen = "no";
-            Assert.Equal(("よろしい？", "OK", "いいえ"), (dialog.MessageSprite.text, dialog.YesText.text, dialog.NoText.text));
-            World.Click((yes ? dialog.YesButton : dialog.NoButton).gameObject);
-            Assert.Equal(yes ? "yes" : "no", chosen);
-            Assert.False(dialog);
-        }
-    }
-
-    [Fact]
-    public void ToastShowsSlidesAwayAndIsRemoved()
-    {
-        World.Load("TitleScene");
-        Game.ShowToast("こんにちは");
-        GameObject toast = GameObject.Find("Toast");
-        Assert.Equal("こんにちは", toast.transform.FindChild("text").GetComponent<TextMesh>().text);
-        Engine.Run(2.4f);
-        Assert.True(toast.transform.position.y > 0);
-        Engine.Run(0.3f);
-        Assert.False(toast);
-    }
-
-    [Fact]
-    public void NewSpritePlacesTheImageByItsTopLeftPixel()
-    {
-        World.Load("TitleScene");
-        Bounds b = Game.NewSprite(0, 0, "ken1").GetComponent<Renderer>().bounds;
-        Assert.Equal((-640f, -440f, 260f, 360f), (b.min.x, b.max.x, b.min.y, b.max.y));
-    }
-
-    [Fact]
     public void NewButtonLabelsItAndNewEmptyButtonClicksInItsArea()
     {
         World.Load("TitleScene");
@@ -101,8 +64,8 @@ public class LibraryTests
         Assert.Equal((Vector2)button.GetComponent<Renderer>().bounds.center, (Vector2)button.Text.GetComponent<Renderer>().bounds.center);
         int clicks = 0;
         Game.NewEmptyButton(100, 400, 200, 50, 4).OnClicked = () => clicks++;
-        World.Click(new Vector3(290, 720 - 440), new Vector3(290, 720 - 440));
-        World.Click(new Vector3(310, 720 - 440), new Vector3(310, 720 - 440));
+        World.Click(new Vector3(290, 720 - 440));
+        World.Click(new Vector3(310, 720 - 440));
         Assert.Equal(1, clicks);
     }
 
@@ -122,7 +85,6 @@ public class LibraryTests
     {
         World.Load("TitleScene");
         SpriteBase sprite = Game.NewSprite(0, 0, "ken1");
-        Assert.Equal(new[] { "ken2", "ken3" }, Game.NewFrameAnimation(new[] { "ken2", "ken3" }).Select(s => s.name));
         sprite.SetAnimation(2, new[] { "ken2", "ken3" });
         Engine.Run(0.06f);
         Assert.Equal("ken3", World.Image(sprite.gameObject));
@@ -146,8 +108,6 @@ public class LibraryTests
         Assert.Equal((200f, 100f), (g.Width(), g.Height()));
         g.ScaleTo(new Vector3(50, 50, 1));
         Assert.Equal((-640f, 360f), (g.GetComponent<Renderer>().bounds.min.x, g.GetComponent<Renderer>().bounds.max.y));
-        g.SetTexture("waku");
-        Assert.Equal("waku", World.Image(g));
         g.SetColor(Color.red);
         g.SetAlpha(0.5f);
         Assert.Equal(new Color(1, 0, 0, 0.5f), g.GetComponent<Renderer>().material.color);

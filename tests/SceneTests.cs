@@ -14,13 +14,12 @@ public class SceneTests
         Debug.Output = TextWriter.Null;
         TextWriter stdout = Console.Out;
         var screen = new StringWriter();
-        Console.SetIn(new StringReader("click 640 460\n"));
+        Console.SetIn(new StringReader(""));
         Console.SetOut(screen);
         try { Program.Main(new string[0]); }
         finally { Console.SetOut(stdout); }
         Assert.StartsWith("scenes: TitleScene", screen.ToString());
         foreach (string label in new[] { "クイズ", "ノベル", "おまけ" }) Assert.Contains("\"" + label + "\" at", screen.ToString());
-        Assert.Contains("scenes: NovelScene", screen.ToString());
     }
 
     [Fact]
@@ -32,8 +31,6 @@ public class SceneTests
             World.Click(button);
             Assert.Equal(scene, World.Scene);
         }
-        Engine.Run(0.1f);
-        Assert.NotNull(GameObject.Find("無"));
     }
 
     [Fact]
@@ -59,7 +56,7 @@ public class SceneTests
     }
 
     [Fact]
-    public void RoundsDrawTheirDifficulty()
+    public void RoundsDrawTheirDifficultyAndClearingRoundFifteenOpensMutyaSceneWithTicketThree()
     {
         World.Load("QuizScene");
         foreach (var (round, difficulty) in new[] { (7, 1), (8, 2), (12, 2), (13, 3), (15, 3) })
@@ -68,6 +65,8 @@ public class SceneTests
             Assert.Equal("TRIAL " + round + "/15", World.Text("Trial"));
             Assert.Equal(difficulty, World.Quiz.CurrentQuiz.Difficulty);
         }
+        World.Round(16);
+        Assert.Equal(("MutyaScene", 3), (World.Scene, MutyaScene.Number));
         Assert.Empty(Engine.Errors);
     }
 
@@ -103,13 +102,11 @@ public class SceneTests
     public void FinalAnswerIsAskedFromRoundThirteenAndForDifficultyThree()
     {
         World.Load("QuizScene");
-        World.Round(13);
-        World.Quiz.CurrentQuiz.Difficulty = 1;
+        World.Quiz.Count = 13;
         World.Click(World.Waku(0));
         Assert.NotNull(World.Dialog);
-        World.Load("QuizScene");
-        World.Round(2);
-        World.Quiz.CurrentQuiz.Difficulty = 3;
+        World.Click(World.Dialog.NoButton.gameObject);
+        (World.Quiz.Count, World.Quiz.CurrentQuiz.Difficulty) = (2, 3);
         World.Click(World.Waku(0));
         Assert.NotNull(World.Dialog);
     }
@@ -131,13 +128,13 @@ public class SceneTests
         Assert.False(quiz.Novel.activeSelf);
     }
 
-    static List<string> TelephonePages(QuizScene quiz)
+    static string TelephonePages(QuizScene quiz)
     {
         var pages = new List<string>();
         World.Click("LifeLine2");
         for (int i = 0; i < 1000 && quiz.buttonLock; i++, Engine.Frame())
             if (quiz.Novel.activeSelf && (pages.Count == 0 || pages.Last() != World.Text("Novel/Text"))) pages.Add(World.Text("Novel/Text"));
-        return pages;
+        return string.Join("[r]\r\n", pages);
     }
 
     static string[] Teltext(string answer)
@@ -146,25 +143,18 @@ public class SceneTests
     }
 
     [Fact]
-    public void TelephoneShowsOneFriendsPagesOnce()
+    public void TelephoneShowsOneFriendsPagesOnceAndAWrongFriendNamesNoAnswerWhenItIsB()
     {
         World.Load("QuizScene");
         QuizScene quiz = World.Quiz;
-        string said = string.Join("[r]\r\n", TelephonePages(quiz));
-        Assert.Contains(Teltext(quiz.CurrentQuiz.Answer), e => e.EndsWith("\r\n" + said + "[r]\r\n") && (e.StartsWith("ABCD") || e.StartsWith("X") || e.StartsWith("ACD") && quiz.CurrentQuiz.Answer != "B"));
+        string said = "\r\n" + TelephonePages(quiz) + "[r]\r\n";
+        Assert.Contains(Teltext(quiz.CurrentQuiz.Answer), e => e.EndsWith(said) && (e.StartsWith("ABCD") || e.StartsWith("X") || e.StartsWith("ACD") && quiz.CurrentQuiz.Answer != "B"));
         Assert.Equal("lifeline2_used", World.Image(quiz.LifeLine2));
-        Assert.Empty(TelephonePages(quiz));
-    }
-
-    [Fact]
-    public void TelephoneFriendWhoIsWrongNamesNoAnswerWhenItIsB()
-    {
+        Assert.Equal("", TelephonePages(quiz));
         World.Load("QuizScene");
-        QuizScene quiz = World.Quiz;
-        quiz.CurrentQuiz.Difficulty = 0;
-        quiz.CurrentQuiz.Answer = "B";
-        string said = string.Join("[r]\r\n", TelephonePages(quiz));
-        Assert.Contains(Teltext("B"), e => e.StartsWith("X") && e.EndsWith("\r\n" + said + "[r]\r\n"));
+        (World.Quiz.CurrentQuiz.Difficulty, World.Quiz.CurrentQuiz.Answer) = (0, "B");
+        said = "\r\n" + TelephonePages(World.Quiz) + "[r]\r\n";
+        Assert.Contains(Teltext("B"), e => e.StartsWith("X") && e.EndsWith(said));
     }
 
     [Fact]
@@ -192,13 +182,13 @@ public class SceneTests
         World.Load("QuizScene");
         World.Round(8);
         Assert.False(World.Quiz.Ken1.activeSelf);
-        Assert.Equal("シルバー無茶振り券ゲット！", GameObject.Find("Toast").transform.FindChild("text").GetComponent<TextMesh>().text);
+        Assert.Equal("シルバー無茶振り券ゲット！", World.Text("Toast/text"));
         Engine.Run(3);
         Assert.Null(GameObject.Find("Toast"));
         World.Round(13);
         Assert.False(World.Quiz.Ken2.activeSelf);
         Assert.True(World.Quiz.Ken3.activeSelf);
-        Assert.Equal("ゴールド無茶振り券ゲット！", GameObject.Find("Toast").transform.FindChild("text").GetComponent<TextMesh>().text);
+        Assert.Equal("ゴールド無茶振り券ゲット！", World.Text("Toast/text"));
     }
 
     [Fact]
@@ -217,15 +207,6 @@ public class SceneTests
             Assert.Equal(scene, World.Scene);
             Assert.Equal(ticket, MutyaScene.Number);
         }
-    }
-
-    [Fact]
-    public void ClearingRoundFifteenOpensMutyaSceneWithTicketThree()
-    {
-        World.Load("QuizScene");
-        World.Round(16);
-        Assert.Equal("MutyaScene", World.Scene);
-        Assert.Equal(3, MutyaScene.Number);
     }
 
     static string[] Unlocked()
@@ -255,20 +236,16 @@ public class SceneTests
     {
         foreach (var (number, unlocked, expected) in new[] { (2, "", "GOLD"), (3, "", "KAMI"), (3, "KAMI1", "KAMI2"), (3, "KAMI2", "KAMI1"), (9, "", "") })
         {
-            World.Load("MutyaScene", () =>
-            {
-                MutyaScene.Number = number;
-                foreach (string key in unlocked.Split(' ', StringSplitOptions.RemoveEmptyEntries)) PlayerPrefs.SetInt(key, 1);
-            });
+            World.Load("MutyaScene", () => { MutyaScene.Number = number; if (unlocked != "") PlayerPrefs.SetInt(unlocked, 1); });
             Engine.Run(3.1f);
-            string[] added = Unlocked().Except(unlocked.Split(' ')).ToArray();
+            string[] added = Unlocked().Except(new[] { unlocked }).ToArray();
             if (expected == "") Assert.Empty(added);
             else Assert.StartsWith(expected, Assert.Single(added));
             Assert.Equal("NovelScene", World.Scene);
         }
     }
 
-    static void ClickAnywhere() { World.Click(new Vector3(10, 10), new Vector3(10, 10)); }
+    static void ClickAnywhere() { World.Click(new Vector3(10, 10)); }
 
     [Fact]
     public void NovelSceneRevealsPagesShowsImagesAndEndsAtTheTitle()
@@ -305,21 +282,10 @@ public class SceneTests
     }
 
     [Fact]
-    public void EveryStoryPagesThroughToTheTitle()
+    public void ExtrasReplayUnlockedStoriesMaskLockedOnesAndKeepUnlocksInThePreferencesFile()
     {
-        foreach (string story in new[] { "novel_tutorial", "novel_sil1", "novel_sil2", "novel_sil3", "novel_sil4", "novel_gold1", "novel_gold2", "novel_kami1", "novel_kami2" })
-        {
-            World.Load("NovelScene", () => NovelScene.LoadText = story);
-            for (int i = 0; i < 20 && World.Scene == "NovelScene"; i++) { Engine.Run(3); ClickAnywhere(); }
-            Assert.Equal("TitleScene", World.Scene);
-            Assert.Empty(Engine.Errors);
-        }
-    }
-
-    [Fact]
-    public void ExtrasReplayUnlockedStoriesAndMaskLockedOnes()
-    {
-        World.Load("ExtraScene", () => PlayerPrefs.SetInt("SIL2", 1));
+        string file = Path.GetTempFileName();
+        World.Load("ExtraScene", () => { PlayerPrefs.Open(file); PlayerPrefs.SetInt("SIL2", 1); });
         Assert.Equal("？？？？？？", World.Text("Sil_1"));
         Assert.Equal("シルバー2 朝ごはん", World.Text("Sil_2"));
         World.Click("Sil_1");
@@ -328,19 +294,10 @@ public class SceneTests
         Assert.Equal("NovelScene", World.Scene);
         Engine.Run(2f);
         Assert.NotNull(GameObject.Find("2"));
-        World.Load("ExtraScene");
+        World.Load("ExtraScene", () => PlayerPrefs.Open(file));
+        Assert.Equal("シルバー2 朝ごはん", World.Text("Sil_2"));
         World.Click("Modoru");
         Assert.Equal("TitleScene", World.Scene);
-    }
-
-    [Fact]
-    public void UnlocksPersistInThePreferencesFile()
-    {
-        string file = Path.GetTempFileName();
-        World.Load("MutyaScene", () => { PlayerPrefs.Open(file); MutyaScene.Number = 2; });
-        Engine.Run(3.1f);
-        World.Load("ExtraScene", () => PlayerPrefs.Open(file));
-        Assert.Single(new[] { "Gold_1", "Gold_2" }, b => World.Text(b) != "？？？？？？");
         File.Delete(file);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -34,7 +35,8 @@ static class World
 
     public static Vector3 Pixel(GameObject g) { return Camera.main.WorldToScreenPoint(g.GetComponent<Renderer>().bounds.center); }
     public static void Click(string name) { Click(GameObject.Find(name)); }
-    public static void Click(GameObject g) { Click(Pixel(g), Pixel(g)); }
+    public static void Click(GameObject g) { Click(Pixel(g)); }
+    public static void Click(Vector3 at) { Click(at, at); }
     public static void Click(Vector3 down, Vector3 up)
     {
         Input.MouseButton(true, down);
@@ -66,7 +68,7 @@ static class World
 class Probe : MonoBehaviour, IKeyListener
 {
     public int Pings;
-    public System.Collections.Generic.List<KeyInput.Direction> Flicks = new System.Collections.Generic.List<KeyInput.Direction>();
+    public List<KeyInput.Direction> Flicks = new List<KeyInput.Direction>();
     void Ping() { Pings++; }
     public void OnArrowKey(KeyInput.Direction dir) { }
     public void OnCenterKey() { }
