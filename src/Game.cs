@@ -78,7 +78,7 @@ public sealed class Game : MonoBehaviour {
         spriteObject.transform.localScale = new Vector3(100, 100, 1);
         // Unless centred, x,y is the top-left corner in 1280x720 screen pixels with y down; a
         // 200x100 image at (0,0) lands at (-540, 310). Higher priority moves it toward the camera.
-        spriteObject.transform.position = centerPos ? new Vector3(x, y, -priority) : new Vector3(x - 640 + texture.width / 2, -y + 360 - texture.height / 2, (float)(-priority));
+        spriteObject.transform.position = centerPos ? new Vector3(x, y, -priority) : new Vector3(x - 640 + texture.width / 2, -y + 360 - texture.height / 2, -priority);
         spriteObject.name = image;
 
         SpriteBase sprb = spriteObject.AddComponent<SpriteBase>();
@@ -91,8 +91,8 @@ public sealed class Game : MonoBehaviour {
 
     public static Button NewButton(float x, float y, string image, float priority = 0f, string text = null)
     {
-        var pucon = NewSprite(x, y, image, priority);
-        GameObject go = pucon.gameObject;
+        var sprite = NewSprite(x, y, image, priority);
+        GameObject go = sprite.gameObject;
         // The created Sprite is an asset, not a component, so this lookup finds nothing on the
         // object.
         Destroy(go.GetComponent<Sprite>());
@@ -151,11 +151,11 @@ public sealed class Game : MonoBehaviour {
         if (color == new Color()) color = new Color(1f, 1f, 1f, 1f);
 
         var prefab = Resources.Load("Text");
-        var Sprite = Instantiate(prefab, new Vector3(0f, 0f), Quaternion.identity) as GameObject;
+        var textObject = Instantiate(prefab, new Vector3(0f, 0f), Quaternion.identity) as GameObject;
 
 
         //GameObjectとTextMeshにそれぞれ渡して
-        TextMesh com = Sprite.GetComponent<TextMesh>();
+        TextMesh com = textObject.GetComponent<TextMesh>();
         com.text = str;
         com.anchor = TextAnchor.UpperLeft;
         com.color = color;
@@ -176,18 +176,18 @@ public sealed class Game : MonoBehaviour {
 
         // The text is centred vertically in inRect; alignment only changes the horizontal offset.
         if(align == TextAlign.Left)
-            Sprite.transform.position = new Vector3(x - 640, -y + 360 - (inRect.height - textsize.y * 100) / 2, (float)(-priority));
+            textObject.transform.position = new Vector3(x - 640, -y + 360 - (inRect.height - textsize.y * 100) / 2, -priority);
         else if (align == TextAlign.Center)
-            Sprite.transform.position = new Vector3(x - 640 + (inRect.width - textsize.x * 100) / 2, -y + 360 - (inRect.height - textsize.y * 100) / 2, (float)(-priority));
+            textObject.transform.position = new Vector3(x - 640 + (inRect.width - textsize.x * 100) / 2, -y + 360 - (inRect.height - textsize.y * 100) / 2, -priority);
         else if(align == TextAlign.Right)
-            Sprite.transform.position = new Vector3(x - 640 + (inRect.width - textsize.x * 100), -y + 360 - (inRect.height - textsize.y * 100) / 2, (float)(-priority));
+            textObject.transform.position = new Vector3(x - 640 + (inRect.width - textsize.x * 100), -y + 360 - (inRect.height - textsize.y * 100) / 2, -priority);
         
 
-        Sprite.transform.localScale = new Vector3(100f, 100f, 1f);
-        Sprite.AddComponent<SpriteBase>();
-        Sprite.GetComponent<SpriteBase>().InitalPos = new Vector2(x, y);
+        textObject.transform.localScale = new Vector3(100f, 100f, 1f);
+        textObject.AddComponent<SpriteBase>();
+        textObject.GetComponent<SpriteBase>().InitalPos = new Vector2(x, y);
 
-        return Sprite;
+        return textObject;
 	}
 
     public static void NewDialog()
