@@ -255,24 +255,22 @@ public class KeyInput:MonoBehaviour{
 
             foreach (Button s in list) {
 
-                // The name nl holds the nearest button with a larger X, and it is assigned to
-                // Right further down.
                 if (self.X < s.X) {
-                    if (nl == null) {
-                        nl = s;
-                    } else {
-                        if (getMLength (self.gameObject, s.gameObject, xWeight, yWeight) < getMLength (self.gameObject, nl.gameObject, xWeight, yWeight)) {
-                            nl = s;
-                        }
-                    }
-                }
-
-                if (self.X > s.X) {
                     if (nr == null) {
                         nr = s;
                     } else {
                         if (getMLength (self.gameObject, s.gameObject, xWeight, yWeight) < getMLength (self.gameObject, nr.gameObject, xWeight, yWeight)) {
                             nr = s;
+                        }
+                    }
+                }
+
+                if (self.X > s.X) {
+                    if (nl == null) {
+                        nl = s;
+                    } else {
+                        if (getMLength (self.gameObject, s.gameObject, xWeight, yWeight) < getMLength (self.gameObject, nl.gameObject, xWeight, yWeight)) {
+                            nl = s;
                         }
                     }
                 }
@@ -306,11 +304,11 @@ public class KeyInput:MonoBehaviour{
             if (nb!=null){
                 self.Down=nb.gameObject;
             }
-            if (nr!=null){
-                self.Left=nr.gameObject;
-            }
             if (nl!=null){
-                self.Right=nl.gameObject;
+                self.Left=nl.gameObject;
+            }
+            if (nr!=null){
+                self.Right=nr.gameObject;
             }
 
 
