@@ -351,7 +351,6 @@ public class QuizScene : MonoBehaviour {
 	void Telephone() {
 		buttonLock = true;
 		string textfile = Resources.Load<TextAsset>("teltext").text;
-		string[] lines = textfile.Split(new[] { "\r\n" }, StringSplitOptions.None);
 		// Entries in teltext are separated by "@@", and each entry's first line is a tag such as
 		// ABCD, X or ACD.
 		string[] texts = textfile.Split(new[] { "@@" }, StringSplitOptions.None);
@@ -362,11 +361,11 @@ public class QuizScene : MonoBehaviour {
 		double per = new System.Random().NextDouble();
 		bool anscheck = false;
 		if (CurrentQuiz.Difficulty == 1) {
-			anscheck = (per<0.90)?true:false;
+			anscheck = per<0.90;
 		} else if (CurrentQuiz.Difficulty == 2) {
-			anscheck = (per<0.70)?true:false;
+			anscheck = per<0.70;
 		} else if (CurrentQuiz.Difficulty == 3) {
-			anscheck = (per<0.10)?true:false;
+			anscheck = per<0.10;
 		}
 		for (int i = 0; i < texts.Length; i++) {
 			if (anscheck) {
