@@ -209,9 +209,9 @@ public class Message : MonoBehaviour
                             } else {
                                 text = Game.NewText(8000,8000,10, ch, fontSize, new Rect(posX, posY, posX, posY), fontColor,Game.TextAlign.Center);
                                 text.name = ch;//いらないけど、可読性のため
-                                text.gameObject.transform.parent = gameObject.transform;
+                                text.transform.parent = gameObject.transform;
                                 posX += text.GetComponent<Renderer>().bounds.size.x;
-                                list.Add (text.gameObject);
+                                list.Add (text);
                                 
                                 waitArray.Add (WaitIndex + wait);
                                 // Glyphs reveal every speed frames; with speed 4 the third glyph
@@ -225,7 +225,7 @@ public class Message : MonoBehaviour
                                     rbs = false;
                                     rubyObject.startX = posX;
                                     rubyObject.startY = posY;
-                                    rubyObject.startTarget = text.gameObject;
+                                    rubyObject.startTarget = text;
                                 }
                             }
                         }
@@ -326,7 +326,7 @@ public class Message : MonoBehaviour
                 for (int j = 0; j < rubyObject.yomi.Length; j++) {
                     string fontstr = rubyObject.yomi.Substring (j, 1);
                     
-                    GameObject rubyFont =Game.NewText( rubyObject.startX, rubyObject.startY, -(int)gameObject.transform.position.z, fontstr, fontSize / 2, new Rect (), fontColor, Game.TextAlign.Center).gameObject; 
+                    GameObject rubyFont =Game.NewText( rubyObject.startX, rubyObject.startY, -(int)gameObject.transform.position.z, fontstr, fontSize / 2, new Rect (), fontColor, Game.TextAlign.Center); 
                     
                     rubyObject.fontSprite.Add (rubyFont.GetComponent<TextMesh> ());
                     rubyFont.transform.parent = gameObject.transform;
@@ -335,7 +335,7 @@ public class Message : MonoBehaviour
                 }
                 // endTarget is the last glyph created, and its visibility controls whether the
                 // reading is shown.
-                rubyObject.endTarget=text.gameObject;
+                rubyObject.endTarget=text;
                 rubyObject = null;
             }
         }
